@@ -213,6 +213,8 @@ namespace FirstCorrect_GUI
                         int item_count = br.ReadInt32();
                         int w = br.ReadInt32();
                         int h = br.ReadInt32();
+                        map_w = w;
+                        map_h = h;
                         for (int i = 0; i < item_count; i++)
                         {
                             OneCalib oc = new OneCalib();

@@ -93,6 +93,13 @@ namespace FirstCorrect_GUI
         #region function
         private void add_log(string s)
         {
+            // Under Mono the list box paints from its own item list on the window's thread, so a
+            // job's thread hands its lines to that thread instead of changing the list under it.
+            if (listBox.InvokeRequired)
+            {
+                listBox.Invoke(new Action<string>(add_log), s);
+                return;
+            }
             // Past 1024 entries the log is cleared. Each call adds two entries, the timestamp and
             // then the message.
             if (listBox.Items.Count > 1024)
@@ -175,12 +182,12 @@ namespace FirstCorrect_GUI
                     }
                 }
             }
-            catch (Exception)
+            // Only a failed conversion (FormatException, OverflowException) lands here; the range
+            // message thrown above is a plain Exception and passes through with its own text.
+            catch (SystemException)
             {
                 if (language == 0)
                 {
-                    // This message also replaces the range message thrown in the try above, since
-                    // this catch receives that exception too.
                     throw new Exception("输入数值不正确！");
                 }
                 else if (language == 1)
@@ -294,7 +301,7 @@ namespace FirstCorrect_GUI
         private void connect()
         {
             add_log("Connect ...");
-            Laserbox.set_ip("203.0.113.1");
+            Laserbox.set_ip(Properties.Settings.Default.ip);
             Laserbox.open_light();
             pictureBox.BackgroundImage = (Image)Laserbox.snapshot_origin();
             add_log("Connect OK!");
@@ -346,8 +353,9 @@ namespace FirstCorrect_GUI
             Process task_pro = CreateProcessTasks("./generate_one_calib.exe", "");
             task_pro.Start();
             task_pro.WaitForExit(); //等待exe执行完成
-            // Only a negative exit code counts as failure here. update_2nd requires exactly 0.
-            if (task_pro.ExitCode < 0)
+            // Any exit code but 0 counts as failure, as in update_2nd: under Mono a tool's exit(-1)
+            // reads back as 255.
+            if (task_pro.ExitCode != 0)
             {
                 if (language == 0)
                 {
@@ -526,7 +534,7 @@ namespace FirstCorrect_GUI
             add_log("Reset file ...");
             // Asks the machine to copy its factory local_calib.json over the one in use. The reply
             // text is logged and shown.
-            string res = Laserbox.apply_cmd("http://203.0.113.1:8080/debug?action=systemHelper&type=1&password=PASSWORD_PLACEHOLDER&cmd=cp%20/config/factory/video/local_calib.json%20/config/data/video");
+            string res = Laserbox.apply_cmd("http://" + Properties.Settings.Default.ip + ":8080/debug?action=systemHelper&type=1&password=PASSWORD_PLACEHOLDER&cmd=cp%20/config/factory/video/local_calib.json%20/config/data/video");
             add_log("Reset file" + res);
             MessageBox.Show("Reset file" + res);
         }
@@ -643,7 +651,7 @@ namespace FirstCorrect_GUI
             // picture box directly. Turning this check off keeps those writes from throwing a
             // cross-thread exception under the debugger.
             CheckForIllegalCrossThreadCalls = false;
-            Laserbox.set_ip("203.0.113.1");
+            Laserbox.set_ip(Properties.Settings.Default.ip);
 
             this.LoadLanguage(this, lang.English);
         }

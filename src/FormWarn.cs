@@ -10,7 +10,7 @@ using System.Windows.Forms;
 
 namespace FirstCorrect_GUI
 {
-    public class FormWarn : Form
+    public class FormWarn : System.Windows.Forms.Form
     {
         private IContainer components;
         private PictureBox pictureBox1;

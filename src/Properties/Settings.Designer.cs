@@ -16,5 +16,16 @@ namespace FirstCorrect_GUI.Properties
                 return defaultInstance;
             }
         }
+
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("203.0.113.1")]
+        public string ip
+        {
+            get
+            {
+                return ((string)(this["ip"]));
+            }
+        }
     }
 }
