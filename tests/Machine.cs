@@ -128,7 +128,7 @@ namespace FirstCorrect_GUI.Tests
                     for (int i = 0; i < 13; i++)
                     {
                         int x = 150 + i * 70 + (i == 6 && j == 4 ? shift : 0), y = 150 + j * 70;
-                        g.FillEllipse(Brushes.Black, x - 8, y - 8, 16, 16);
+                        g.FillEllipse(Brushes.Black, x - 8, y - 8, 17, 17);
                     }
             return bm;
         }
