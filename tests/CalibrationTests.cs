@@ -116,14 +116,21 @@ namespace FirstCorrect_GUI.Tests
             return name;
         }
 
-        [Fact]
-        public void data_manager_keeps_orders_saves_and_opens_calibrations()
+        // A DataManager holding two 5 x 4 calibrations on a 240 x 180 picture of paper.
+        static DataManager two_calibrations(float thick_a, float offset_a, float thick_b, float offset_b)
         {
             using (var bm = Machine.paper(240, 180))
                 bm.Save("data/dm.png");
             var dm = new DataManager();
-            dm.add_data(5.0f, one_calib("data/a.one_calib", 3), "data/dm.png");
-            dm.add_data(3.0f, one_calib("data/b.one_calib", 1), "data/dm.png");
+            dm.add_data(thick_a, one_calib("data/a.one_calib", offset_a), "data/dm.png");
+            dm.add_data(thick_b, one_calib("data/b.one_calib", offset_b), "data/dm.png");
+            return dm;
+        }
+
+        [Fact]
+        public void data_manager_keeps_orders_saves_and_opens_calibrations()
+        {
+            var dm = two_calibrations(5.0f, 3, 3.0f, 1);
             Assert.Equal(new[] { "5.0mm", "3.0mm" }, dm.get_items());
             Assert.True(dm.move_up(1));
             Assert.False(dm.move_up(0));
@@ -151,11 +158,7 @@ namespace FirstCorrect_GUI.Tests
         [Fact]
         public void data_manager_writes_points_and_global_json_from_the_3mm_entry()
         {
-            using (var bm = Machine.paper(240, 180))
-                bm.Save("data/dm.png");
-            var dm = new DataManager();
-            dm.add_data(2.0f, one_calib("data/a.one_calib", 1), "data/dm.png");
-            dm.add_data(3.05f, one_calib("data/b.one_calib", 2), "data/dm.png");
+            var dm = two_calibrations(2.0f, 1, 3.05f, 2);
             Assert.True(dm.has_3mm());
             Assert.Equal(new PointF(180, 150), dm.get_3mm_fit()[4, 3]);
 
