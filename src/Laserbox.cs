@@ -243,8 +243,8 @@ namespace FirstCorrect_GUI
         public static Bitmap snapshot(float thick = 3)
         {
             //抓拍一张图像
-            string http_cmd = ip + ":8329/snap?stream=0&mode=correction&thick=" + string.Format("{0:0.0}", thick);
-            // thick is formatted with one decimal place in the current culture, so 3 gives
+            string http_cmd = ip + ":8329/snap?stream=0&mode=correction&thick=" + string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0:0.0}", thick);
+            // thick is formatted with one decimal place and a point in every culture, so 3 gives
             // "thick=3.0". This request waits up to 30 seconds, while the other snapshots wait 10.
             HttpWebRequest request = WebRequest.Create(http_cmd) as HttpWebRequest;
             request.Method = "GET";
@@ -255,7 +255,9 @@ namespace FirstCorrect_GUI
 
             // The image is copied into a new Bitmap because GDI+ needs the source stream to stay
             // open for an Image built from a stream, and that stream is closed next.
-            Bitmap img = new Bitmap(System.Drawing.Image.FromStream(s));
+            Bitmap img;
+            using (Image image = System.Drawing.Image.FromStream(s))
+                img = new Bitmap(image);
             s.Close();
             response.Close();
             return img;
@@ -273,7 +275,9 @@ namespace FirstCorrect_GUI
             HttpWebResponse response = request.GetResponse() as HttpWebResponse;
             Stream s = response.GetResponseStream();
 
-            Bitmap img = new Bitmap(System.Drawing.Image.FromStream(s));
+            Bitmap img;
+            using (Image image = System.Drawing.Image.FromStream(s))
+                img = new Bitmap(image);
             s.Close();
             response.Close();
             return img;
@@ -291,7 +295,9 @@ namespace FirstCorrect_GUI
             HttpWebResponse response = request.GetResponse() as HttpWebResponse;
             Stream s = response.GetResponseStream();
 
-            Bitmap img = new Bitmap(System.Drawing.Image.FromStream(s));
+            Bitmap img;
+            using (Image image = System.Drawing.Image.FromStream(s))
+                img = new Bitmap(image);
             s.Close();
             response.Close();
             return img;
@@ -306,7 +312,9 @@ namespace FirstCorrect_GUI
             request.Timeout = 10000;
             HttpWebResponse response = request.GetResponse() as HttpWebResponse;
             Stream stream = response.GetResponseStream();
-            Bitmap img = new Bitmap(System.Drawing.Image.FromStream(stream));
+            Bitmap img;
+            using (Image image = System.Drawing.Image.FromStream(stream))
+                img = new Bitmap(image);
             stream.Close();
             response.Close();
             return img;
@@ -403,9 +411,9 @@ namespace FirstCorrect_GUI
 
         static public void move_to(PointF pt)
         {
-            // Coordinates use four decimals in the current culture, so (12.5, 3) gives
+            // Coordinates use four decimals and a point in every culture, so (12.5, 3) gives
             // x=12.5000&y=3.0000. waitTime is fixed at 5000.
-            var cmd = string.Format(":8080/peripherals?type=LaserHead&action=goTo&x={0:0.0000}&y={1:0.0000}&waitTime=5000", pt.X, pt.Y);
+            var cmd = string.Format(System.Globalization.CultureInfo.InvariantCulture, ":8080/peripherals?type=LaserHead&action=goTo&x={0:0.0000}&y={1:0.0000}&waitTime=5000", pt.X, pt.Y);
             check_ex(apply_cmd(ip + cmd), "Run gcode error! ");
         }
 

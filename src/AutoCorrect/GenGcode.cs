@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 
 namespace AutoCorrect
@@ -100,17 +101,17 @@ namespace AutoCorrect
                     float tx = pt[y, x].X;
                     if (equal(pt[y, x], seed))
                         continue;
-                    // Only the first point of a row carries a Y word. Later moves keep the same Y
-                    // and change only X.
-                    if (x == 0)
+                    // Only the first point written in a row carries a Y word, also when the seed
+                    // takes the first column. Later moves keep the same Y and change only X.
+                    if (x == 0 || (x == 1 && equal(pt[y, 0], seed)))
                     {
-                        gcode += String.Format("G1 X{0:0.0000} Y{1:0.0000} S0\n", tx - 0.5f, ty);
+                        gcode += String.Format(CultureInfo.InvariantCulture, "G1 X{0:0.0000} Y{1:0.0000} S0\n", tx - 0.5f, ty);
                     }
                     else
                     {
-                        gcode += String.Format("G1 X{0:0.0000} S0\n", tx - 0.5f);
+                        gcode += String.Format(CultureInfo.InvariantCulture, "G1 X{0:0.0000} S0\n", tx - 0.5f);
                     }
-                    gcode += String.Format("G1 X{0:0.0000} S{1}\n", tx + 0.5f, S);
+                    gcode += String.Format(CultureInfo.InvariantCulture, "G1 X{0:0.0000} S{1}\n", tx + 0.5f, S);
                 }
             }
             return gcode;
@@ -128,7 +129,7 @@ namespace AutoCorrect
             {
                 float x = seed.X + r * (float)Math.Cos(radian);
                 float y = seed.Y + r * (float)Math.Sin(radian);
-                gcode += String.Format("G1 X{0:0.0000} Y{1:0.0000} F{2:0} S{3:0}\n", x, y, F, S);
+                gcode += String.Format(CultureInfo.InvariantCulture, "G1 X{0:0.0000} Y{1:0.0000} F{2:0} S{3:0}\n", x, y, F, S);
             }
             return gcode;
         }
@@ -148,11 +149,11 @@ namespace AutoCorrect
                     float y = Math.Max(1, Math.Min(299, path[i][k].Y));
                     if (k == 0)
                     {
-                        gcode += $"G0 X{x:0.000} Y{y:0.000}\n";
+                        gcode += FormattableString.Invariant($"G0 X{x:0.000} Y{y:0.000}\n");
                     }
                     else
                     {
-                        gcode += $"G1 X{x:0.000} Y{y:0.000}\n";
+                        gcode += FormattableString.Invariant($"G1 X{x:0.000} Y{y:0.000}\n");
                     }
                 }
             }
