@@ -94,9 +94,20 @@ namespace FirstCorrect_GUI
         {
             OneCalib oc = new OneCalib();
             oc.thick = thick;
-            // This read also sets map_w and map_h, which later saving and previewing use for every
-            // item.
-            read_one_calib(one_calib_file, ref oc.map, ref oc.fit);
+            // A file that cannot be read adds nothing; read_one_calib has already shown why.
+            if (!read_one_calib(one_calib_file, ref oc.map, ref oc.fit))
+                return;
+            // All listed items share one grid size, map_w x map_h, which saving writes once: the
+            // first item sets it, and an item of another size is refused.
+            if (m_data.Count == 0)
+            {
+                map_w = oc.map.GetLength(0);
+                map_h = oc.map.GetLength(1);
+            }
+            else if (oc.map.GetLength(0) != map_w || oc.map.GetLength(1) != map_h)
+            {
+                throw new Exception("The grid of " + one_calib_file + " differs from the listed calibrations!");
+            }
             // The bitmap is copied and the original is disposed, so the PNG file is not kept
             // locked by GDI+.
             Bitmap bm = new Bitmap(src_png);
@@ -152,7 +163,7 @@ namespace FirstCorrect_GUI
         {
             try
             {
-                using (FileStream fs = new FileStream(filename, FileMode.OpenOrCreate, FileAccess.Write))
+                using (FileStream fs = new FileStream(filename, FileMode.Create, FileAccess.Write))
                 {
                     using (BinaryWriter bw = new BinaryWriter(fs))
                     {
@@ -306,7 +317,7 @@ namespace FirstCorrect_GUI
             json.Add(new JProperty("grid_num_w", 51));
             json.Add(new JProperty("grid_num_h", 31));
             // thick
-            json.Add(new JProperty("thick_num", 1));
+            json.Add(new JProperty("thick_num", m_data.Count));
             // Keys are numbered by list position, so reordering the items changes which thickness
             // goes with which data string.
             for (int i = 0; i < m_data.Count; i++)
@@ -336,7 +347,7 @@ namespace FirstCorrect_GUI
             json.Add(new JProperty("grid_num_w", 15));
             json.Add(new JProperty("grid_num_h", 11));
             // thick
-            json.Add(new JProperty("thick_num", 1));
+            json.Add(new JProperty("thick_num", m_data.Count));
             for (int i = 0; i < m_data.Count; i++)
             {
                 string key = $"thick{i}";
@@ -389,7 +400,7 @@ namespace FirstCorrect_GUI
             return true;
         }
         /// <summary>
-        /// Updates the shared map_w and map_h from the file header before the arrays are allocated.
+        /// Sizes the arrays from the file header; the shared map_w and map_h are left as they are.
         /// </summary>
         bool read_one_calib(string filename, ref PointF[,] map, ref PointF[,] fit)
         {
@@ -399,8 +410,8 @@ namespace FirstCorrect_GUI
                 {
                     using (BinaryReader br = new BinaryReader(fs))
                     {
-                        map_w = br.ReadInt32();
-                        map_h = br.ReadInt32();
+                        int map_w = br.ReadInt32();
+                        int map_h = br.ReadInt32();
                         map = new PointF[map_w, map_h];
                         for (int y = 0; y < map_w; y++)
                         {
@@ -441,6 +452,8 @@ namespace FirstCorrect_GUI
         /// </summary>
         Bitmap generate_preview(Bitmap bk, PointF[,] map, PointF[,] fit)
         {
+            // The grid's own size, so a file previewed before it is listed draws whole.
+            int map_w = map.GetLength(0), map_h = map.GetLength(1);
             var EPs = generate_EP(map, fit);
             Bitmap bm = new Bitmap(bk);
             var gp = Graphics.FromImage(bm);
@@ -508,6 +521,7 @@ namespace FirstCorrect_GUI
         /// </summary>
         float[,] generate_EP(PointF[,] map, PointF[,] fit)
         {
+            int map_w = map.GetLength(0), map_h = map.GetLength(1);
             float[,] EPs = new float[map_w, map_h];
             // Border entries stay 0 because they lack a full set of neighbours.
             for (int y = 1; y < map_w - 1; y++)
