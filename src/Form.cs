@@ -89,6 +89,8 @@ namespace FirstCorrect_GUI
 
         private DataManager m_data_manager = new DataManager();
 
+        private readonly object job_lock = new object();
+
 
         #region function
         private void add_log(string s)
@@ -208,7 +210,8 @@ namespace FirstCorrect_GUI
             //设置可重定向的标准输入
             proce.StartInfo.RedirectStandardInput = true;
             //设置可重定向的标准输出
-            proce.StartInfo.RedirectStandardOutput = true;
+            // Not redirected: nothing reads it, so a tool that filled the pipe would never exit.
+            proce.StartInfo.RedirectStandardOutput = false;
             //设置可重定向的错误输出
             proce.StartInfo.RedirectStandardError = false;
             //设置是否建立启动进程的窗口
@@ -246,6 +249,8 @@ namespace FirstCorrect_GUI
             catch (Exception err)
             {
                 MessageBox.Show(err.Message + "\r\n" + err.StackTrace);
+                // The step fails too, so no success is logged without a written file.
+                throw;
             }
 
         }
@@ -284,10 +289,11 @@ namespace FirstCorrect_GUI
             ms.Seek(0, SeekOrigin.Begin);
             try
             {
-                // A Bitmap built from a stream needs that stream for its lifetime. The outer copy
-                // gives an independent bitmap, so closing ms in finally is allowed. Unreadable
-                // image data returns null.
-                return new Bitmap(new Bitmap(ms));
+                // A Bitmap built from a stream needs that stream for its lifetime. The copy gives
+                // an independent bitmap, so the inner one is disposed and closing ms in finally is
+                // allowed. Unreadable image data returns null.
+                using (Bitmap bm = new Bitmap(ms))
+                    return new Bitmap(bm);
             }
             catch (ArgumentNullException) { return null; }
             catch (ArgumentException) { return null; }
@@ -303,7 +309,8 @@ namespace FirstCorrect_GUI
             add_log("Connect ...");
             Laserbox.set_ip(Properties.Settings.Default.ip);
             Laserbox.open_light();
-            pictureBox.BackgroundImage = (Image)Laserbox.snapshot_origin();
+            Image origin = Laserbox.snapshot_origin();
+            pictureBox.Invoke(new Action(() => pictureBox.BackgroundImage = origin));
             add_log("Connect OK!");
         }
 
@@ -335,7 +342,7 @@ namespace FirstCorrect_GUI
             // only after the image is saved, so an earlier exception leaves it in place.
             Thread.Sleep(2000);
             Bitmap src = Laserbox.snapshot_local();
-            pictureBox.BackgroundImage = (Bitmap)new Bitmap(src);
+            pictureBox.Invoke(new Action(() => pictureBox.BackgroundImage = (Bitmap)new Bitmap(src)));
 
             // Wipes all of ./data, including any earlier local_calib.json and local_src.png, so
             // each first snapshot starts a fresh calibration. snapshot_2nd only creates the
@@ -386,7 +393,7 @@ namespace FirstCorrect_GUI
                 }
 
             }
-            pictureBox.BackgroundImage = result;
+            pictureBox.Invoke(new Action(() => pictureBox.BackgroundImage = result));
 
             add_log(string.Format("max_EP={0:0.00}", V));
             // A max error above 1.0 throws before add_data and write_json, so no local_calib.json
@@ -455,7 +462,7 @@ namespace FirstCorrect_GUI
             Laserbox.move_to(new PointF(175, 130));
             Thread.Sleep(2000);
             Bitmap src = Laserbox.snapshot_local();
-            pictureBox.BackgroundImage = (Bitmap)new Bitmap(src);
+            pictureBox.Invoke(new Action(() => pictureBox.BackgroundImage = (Bitmap)new Bitmap(src)));
             Directory.CreateDirectory("./data/");
             src.Save("./data/local_src.png");
             add_log("Snapshot 2nd OK!");
@@ -493,7 +500,8 @@ namespace FirstCorrect_GUI
                 throw new Exception("thick_deform_xy Fail!");
             }
             //显示
-            pictureBox.BackgroundImage = (Bitmap)FileToBitmap("./data/preview_2nd.bmp");
+            Bitmap preview = FileToBitmap("./data/preview_2nd.bmp");
+            pictureBox.Invoke(new Action(() => pictureBox.BackgroundImage = preview));
             Laserbox.move_to(new PointF(0, 0));
         }
 
@@ -560,8 +568,7 @@ namespace FirstCorrect_GUI
         private void button_Click(object sender, EventArgs e)
         {
             // Each click gets its own thread, so the window stays responsive through the sleeps
-            // and the external tools. Nothing here stops two actions from running at the same
-            // time.
+            // and the external tools. button_click_thread runs the actions one at a time.
             Thread p = new Thread(button_click_thread);
             p.Start(sender);
         }
@@ -571,8 +578,10 @@ namespace FirstCorrect_GUI
             // Every control wired to button_Click is a Button, so the cast holds.
             Button button = (Button)sender;
             string raw = button.Text;
-            button.BackColor = Color.Yellow;
-            button.Text += " ...";
+            button.Invoke(new Action(() => { button.BackColor = Color.Yellow; button.Text += " ..."; }));
+            // One job drives the machine at a time: a second click waits here until the running
+            // job has ended.
+            Monitor.Enter(job_lock);
             try
             {
                 if (button == button_connect)
@@ -623,7 +632,7 @@ namespace FirstCorrect_GUI
                 {
                     this.upload_file();
                 }
-                button.BackColor = Color.Green;
+                button.Invoke(new Action(() => button.BackColor = Color.Green));
             }
             catch (Exception exp)
             {
@@ -638,18 +647,22 @@ namespace FirstCorrect_GUI
                 }
 
             }
+            finally
+            {
+                Monitor.Exit(job_lock);
+            }
             // The caption is restored on success and on failure. The colour stays yellow after an
             // error and turns green only on success.
-            button.Text = raw;
+            button.Invoke(new Action(() => button.Text = raw));
         }
 
         //构造函数
         public Form()
         {
             InitializeComponent();
-            // Button actions run on worker threads and write to the list box, labels, buttons and
-            // picture box directly. Turning this check off keeps those writes from throwing a
-            // cross-thread exception under the debugger.
+            // Button actions run on worker threads, which hand their writes to the window's thread
+            // but read the text boxes directly. Turning this check off keeps those reads from
+            // throwing a cross-thread exception under the debugger.
             CheckForIllegalCrossThreadCalls = false;
             Laserbox.set_ip(Properties.Settings.Default.ip);
 
