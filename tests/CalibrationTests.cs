@@ -1,7 +1,9 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -51,6 +53,23 @@ namespace FirstCorrect_GUI.Tests
                 Assert.StartsWith("[150.00,150.00][220.00,150.00]", (string)json["data0"]);
                 Assert.EndsWith("[990.00,710.00]", (string)json["data0"]);
             }
+
+            // A tool that prints more than a pipe holds still ends the step (cut off after 20 s).
+            byte[] tool = File.ReadAllBytes("generate_one_calib.exe");
+            try
+            {
+                File.WriteAllText("generate_one_calib.exe", "#!/bin/sh\ntimeout 20 head -c 100000 /dev/zero\n");
+                one_calib("data/data.one_calib", 1);
+                using (var w = new Window())
+                {
+                    generate_from(w, Machine.paper(240, 180));
+                    Assert.Equal("Generate OK!", w.log().Last());
+                }
+            }
+            finally
+            {
+                File.WriteAllBytes("generate_one_calib.exe", tool);
+            }
         }
 
         [Fact]
@@ -98,15 +117,15 @@ namespace FirstCorrect_GUI.Tests
             }
         }
 
-        // A 5 x 4 .one_calib file: fit on a 40 px grid from (20, 30), map `offset` px to its right.
-        static string one_calib(string name, float offset)
+        // A w x 4 .one_calib file: fit on a 40 px grid from (20, 30), map `offset` px to its right.
+        static string one_calib(string name, float offset, int w = 5)
         {
             using (var bw = new BinaryWriter(File.Create(name)))
             {
-                bw.Write(5);
+                bw.Write(w);
                 bw.Write(4);
                 foreach (float d in new[] { offset, 0 })
-                    for (int i = 0; i < 5; i++)
+                    for (int i = 0; i < w; i++)
                         for (int j = 0; j < 4; j++)
                         {
                             bw.Write(20 + 40 * i + d);
@@ -140,6 +159,13 @@ namespace FirstCorrect_GUI.Tests
             Assert.True(dm.move_up(1));
             dm.remove_data(-1);
             Assert.Equal(new Size(240, 180), dm.get_src_image(1).Size);
+            // A 6 x 4 file previews whole, but joins no list of 5 x 4 calibrations.
+            float max_EP = -1;
+            using (var paper = Machine.paper(280, 180))
+                Assert.NotNull(dm.preview_one_calib(paper, one_calib("data/c.one_calib", 1, 6), ref max_EP));
+            Assert.Equal(0.25f, max_EP);
+            Assert.Throws<Exception>(() => dm.add_data(3.0f, "data/c.one_calib", "data/dm.png"));
+            Assert.Equal(2, dm.get_items().Length);
             // EP circles round the inner point 60,70: map 1 px off the fit is green, 3 px yellow.
             Assert.Equal(Color.Green.ToArgb(), dm.get_preview(0).GetPixel(81, 70).ToArgb());
 
@@ -171,7 +197,11 @@ namespace FirstCorrect_GUI.Tests
             Assert.Equal(150.0, (double)points["points"][3][4]["y"]);
 
             var json = new JObject();
+            Assert.True(dm.write_local_calib_json(ref json));
+            Assert.Equal(2, (int)json["thick_num"]);
+            json = new JObject();
             Assert.True(dm.write_global_calib_json(ref json));
+            Assert.Equal(2, (int)json["thick_num"]);
             Assert.Equal(2000, (int)json["image_dst_w"]);
             Assert.Equal(51, (int)json["grid_num_w"]);
             Assert.Equal(2.0, (double)json["thick0"]);
@@ -180,14 +210,31 @@ namespace FirstCorrect_GUI.Tests
         }
 
         [Fact]
-        public void a_missing_one_calib_file_gives_no_preview()
+        public void a_missing_one_calib_file_gives_no_preview_and_no_item()
         {
             float max_EP = -1;
             Bitmap preview = new Bitmap(1, 1);
-            var boxes = Machine.run(() => preview = new DataManager().preview_one_calib(Machine.paper(), "data/none.one_calib", ref max_EP));
+            var dm = new DataManager();
+            using (var bm = Machine.paper(240, 180))
+                bm.Save("data/dm.png");
+            var boxes = Machine.run(() =>
+            {
+                preview = dm.preview_one_calib(Machine.paper(), "data/none.one_calib", ref max_EP);
+                dm.add_data(3.0f, "data/none.one_calib", "data/dm.png");
+            });
             Assert.Null(preview);
             Assert.Equal(-1, max_EP);
-            Assert.Single(boxes);
+            Assert.Empty(dm.get_items());
+            Assert.Equal(2, boxes.Count);
+        }
+
+        // Runs `make` under a culture that writes a comma as the decimal separator.
+        static string in_german(Func<string> make)
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try { return make(); }
+            finally { Thread.CurrentThread.CurrentCulture = culture; }
         }
 
         [Fact]
@@ -197,7 +244,7 @@ namespace FirstCorrect_GUI.Tests
             for (int y = 0; y < 2; y++)
                 for (int x = 0; x < 3; x++)
                     pt[y, x] = new PointF(10 + 10 * x, 20 + 10 * y);
-            string[] lines = AutoCorrect.GenGcode.generate_map_gcode("18.0", "18000", "1000", pt, new Point(20, 30)).Split('\n');
+            string[] lines = in_german(() => AutoCorrect.GenGcode.generate_map_gcode("18.0", "18000", "1000", pt, new Point(20, 30))).Split('\n');
             string[] strokes = lines.Where(l => l.StartsWith("G1 X") && l.EndsWith(" S1000") && !l.Contains("Y")).ToArray();
             Assert.Equal(new[] { "G1 X10.5000 S1000", "G1 X20.5000 S1000", "G1 X30.5000 S1000", "G1 X10.5000 S1000", "G1 X30.5000 S1000" }, strokes);
             int seed = Array.IndexOf(lines, "G0 X20 Y30 F15000");
@@ -208,13 +255,17 @@ namespace FirstCorrect_GUI.Tests
             Assert.True(circle.Length > 60);
             Assert.All(circle, p => Assert.InRange(Math.Sqrt((p.X - 20) * (p.X - 20) + (p.Y - 30) * (p.Y - 30)), 0.499, 0.501));
             Assert.Equal("M6 P1", lines[lines.Length - 2]);
+
+            // A seed in the first column: the row's first mark still moves to the row's Y.
+            lines = AutoCorrect.GenGcode.generate_map_gcode("18.0", "18000", "1000", pt, new Point(10, 30)).Split('\n');
+            Assert.Equal("G1 X19.5000 Y30.0000 S0", lines[Array.IndexOf(lines, "G1 X30.5000 S1000") + 1]);
         }
 
         [Fact]
         public void path_gcode_clamps_to_the_bed()
         {
             var path = new[] { new[] { new PointF(-5, 350), new PointF(600, 0.5f), new PointF(250, 150) } };
-            string gcode = AutoCorrect.GenGcode.generate_gcode(path, "61", "10000", "500");
+            string gcode = in_german(() => AutoCorrect.GenGcode.generate_gcode(path, "61", "10000", "500"));
             Assert.Contains("\nG0 X1.000 Y299.000\nG1 X499.000 Y1.000\nG1 X250.000 Y150.000\n", gcode);
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
@@ -55,6 +56,13 @@ namespace FirstCorrect_GUI.Tests
                 Assert.Equal(13 * 9 - 1, job.Split('\n').Count(l => l.StartsWith("G1 X") && l.EndsWith(" S1000") && !l.Contains("Y")));
                 Assert.Contains("G0 X300 Y150 F15000\n", job);
                 Assert.Equal("Process Start!", w.log().Last());
+
+                // Two clicks in a row: the second job waits until the first has ended.
+                w.click("button_process");
+                w.click("button_snapshot");
+                Assert.True(Machine.wait(() => w.log().Contains("Snapshot OK!") && w.log().Count(l => l == "Process Start!") == 2, 20000));
+                string[] log = w.log();
+                Assert.True(Array.LastIndexOf(log, "Process Start!") < Array.LastIndexOf(log, "Snapshot ..."));
             }
         }
 
@@ -64,7 +72,10 @@ namespace FirstCorrect_GUI.Tests
             using (var w = new Window())
             {
                 int mark = m.requests().Count;
-                w.act("snapshot");
+                // Under a culture with a decimal comma, the head's moves still use a point.
+                CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE");
+                try { w.act("snapshot"); }
+                finally { CultureInfo.DefaultThreadCurrentCulture = null; }
                 Assert.Equal(new[]
                 {
                     "GET 8329 /camera?stream=1&exp=100 0",
