@@ -238,7 +238,7 @@ namespace FirstCorrect_GUI
                 json.Add(new JProperty("version", 1));
                 json.Add(new JProperty("calib_mech", "P2"));
                 json.Add(new JProperty("calib_type", "UserCorrect"));
-                json.Add(new JProperty("calib_time", DateTime.Now.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss")));
+                json.Add(new JProperty("calib_time", DateTime.Now.ToLocalTime().ToString("yyyy-MM-dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture)));
                 json.Add(new JProperty("calib_software", this.Text));
                 json.Add(new JProperty("mech_mac", Laserbox.get_mac().TrimEnd('\n')));
                 json.Add(new JProperty("firm_version", Laserbox.get_firm_version().Replace(" ", "").Replace("\n", "")));
