@@ -35,8 +35,11 @@ namespace FirstCorrect_GUI.Tests
         {
             using (var w = new Window())
             {
-                generate_from(w, Machine.grid());
-                Assert.Equal(new[] { "max_EP=0.00", "Generate OK!" }, w.log().Where((l, i) => i % 2 == 1).Skip(1));
+                // Under a culture with a decimal comma and a dot between hours and minutes.
+                CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("fi-FI");
+                try { generate_from(w, Machine.grid()); }
+                finally { CultureInfo.DefaultThreadCurrentCulture = null; }
+                Assert.Equal(new[] { "max_EP=0,00", "Generate OK!" }, w.log().Where((l, i) => i % 2 == 1).Skip(1));
                 using (var preview = new Bitmap(w.picture()))
                 {
                     Assert.Equal(Color.Red.ToArgb(), preview.GetPixel(185, 150).ToArgb());
@@ -45,6 +48,7 @@ namespace FirstCorrect_GUI.Tests
                 }
                 JObject json = JObject.Parse(File.ReadAllText("data/local_calib.json"));
                 Assert.Equal("UserCorrect", (string)json["calib_type"]);
+                Assert.Matches(@"^\d{4}-\d\d-\d\d \d\d:\d\d:\d\d$", (string)json["calib_time"]);
                 Assert.Equal("FirstCorrect_GUI", (string)json["calib_software"]);
                 Assert.Matches("^([0-9a-f]{2}:){5}[0-9a-f]{2}$", (string)json["mech_mac"]);
                 Assert.Equal("device-stand-in1.0", (string)json["firm_version"]);

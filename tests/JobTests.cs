@@ -59,6 +59,7 @@ namespace FirstCorrect_GUI.Tests
 
                 // Two clicks in a row: the second job waits until the first has ended.
                 w.click("button_process");
+                Assert.True(Machine.wait(() => w.log().Count(l => l == "Processing ...") == 2));
                 w.click("button_snapshot");
                 Assert.True(Machine.wait(() => w.log().Contains("Snapshot OK!") && w.log().Count(l => l == "Process Start!") == 2, 20000));
                 string[] log = w.log();
