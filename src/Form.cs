@@ -342,7 +342,7 @@ namespace FirstCorrect_GUI
             // only after the image is saved, so an earlier exception leaves it in place.
             Thread.Sleep(2000);
             Bitmap src = Laserbox.snapshot_local();
-            pictureBox.Invoke(new Action(() => pictureBox.BackgroundImage = (Bitmap)new Bitmap(src)));
+            pictureBox.Invoke(new Action(() => pictureBox.BackgroundImage = new Bitmap(src)));
 
             // Wipes all of ./data, including any earlier local_calib.json and local_src.png, so
             // each first snapshot starts a fresh calibration. snapshot_2nd only creates the
@@ -376,9 +376,9 @@ namespace FirstCorrect_GUI
             }
 
             //预览矫正效果
-            float V = 0.0f;
+            float max_EP = 0.0f;
             Bitmap bitmap = new Bitmap("./data/src.png");
-            Bitmap result = m_data_manager.preview_one_calib(bitmap, "./data/data.one_calib", ref V);
+            Bitmap result = m_data_manager.preview_one_calib(bitmap, "./data/data.one_calib", ref max_EP);
             bitmap.Dispose();
 
             if (result == null)
@@ -395,10 +395,10 @@ namespace FirstCorrect_GUI
             }
             pictureBox.Invoke(new Action(() => pictureBox.BackgroundImage = result));
 
-            add_log(string.Format("max_EP={0:0.00}", V));
+            add_log(string.Format("max_EP={0:0.00}", max_EP));
             // A max error above 1.0 throws before add_data and write_json, so no local_calib.json
             // is written for a rejected result.
-            if (V > 1.0f)
+            if (max_EP > 1.0f)
             {
                 if (language == 0)
                 {
@@ -462,7 +462,7 @@ namespace FirstCorrect_GUI
             Laserbox.move_to(new PointF(175, 130));
             Thread.Sleep(2000);
             Bitmap src = Laserbox.snapshot_local();
-            pictureBox.Invoke(new Action(() => pictureBox.BackgroundImage = (Bitmap)new Bitmap(src)));
+            pictureBox.Invoke(new Action(() => pictureBox.BackgroundImage = new Bitmap(src)));
             Directory.CreateDirectory("./data/");
             src.Save("./data/local_src.png");
             add_log("Snapshot 2nd OK!");
