@@ -63,7 +63,7 @@ namespace AutoCorrect
         }
         private static string gcode_tail()
         {
-            string gcode = String.Format("M4 S0\n") +
+            string gcode = "M4 S0\n" +
                 "(engrave end)\n" +
                 "M4 S0\n" +
                 "G4 P0.1\n" +
@@ -79,10 +79,9 @@ namespace AutoCorrect
         private static bool equal(PointF pt, Point seed)
         {
             const float e = 1.0f;
-            bool eq_x = Math.Abs(pt.X - seed.X) < e ? true : false;
-            bool eq_y = Math.Abs(pt.Y - seed.Y) < e ? true : false;
-            bool eq = eq_x && eq_y ? true : false;
-            return eq;
+            bool eq_x = Math.Abs(pt.X - seed.X) < e;
+            bool eq_y = Math.Abs(pt.Y - seed.Y) < e;
+            return eq_x && eq_y;
         }
         /// <summary>
         /// Each grid point becomes a 1-unit horizontal stroke from to X+0.5. The moves
@@ -90,7 +89,7 @@ namespace AutoCorrect
         /// </summary>
         private static string gcode_scan(string F, string S, PointF[,] pt, Point seed)
         {
-            string gcode = String.Format("\n");
+            string gcode = "\n";
             for (int y = 0; y < pt.GetLength(0); y++)
             {
                 // The whole row uses the Y of its first point, so every mark in row y is engraved
