@@ -364,18 +364,13 @@ namespace FirstCorrect_GUI
         }
         public bool save_points_json(string filename)
         {
-            // 4) 보정 좌표 json 저장
+            // 보정 좌표 json 저장
             JObject json = new JObject();                                       // 전체 JSON 파일
-            Newtonsoft.Json.Linq.JProperty prop0 = new Newtonsoft.Json.Linq.JProperty("type", "first");    // 타입 = "first"
-            Newtonsoft.Json.Linq.JProperty prop1 = new Newtonsoft.Json.Linq.JProperty("focus", 3);         // 포커스 = 3mm
-            Newtonsoft.Json.Linq.JProperty prop2 = new Newtonsoft.Json.Linq.JProperty("focusOffset", 0);   // 포커스 보정 = 0
-            Newtonsoft.Json.Linq.JProperty prop3 = new Newtonsoft.Json.Linq.JProperty("offsetX", 0);        // X 오프셋 = 0
-            Newtonsoft.Json.Linq.JProperty prop4 = new Newtonsoft.Json.Linq.JProperty("offsetY", 0);        // Y 오프셋 = 0
-            json.Add(prop0);
-            json.Add(prop1);
-            json.Add(prop2);
-            json.Add(prop3);
-            json.Add(prop4);
+            json.Add(new JProperty("type", "first"));     // 타입 = "first"
+            json.Add(new JProperty("focus", 3));          // 포커스 = 3mm
+            json.Add(new JProperty("focusOffset", 0));    // 포커스 보정 = 0
+            json.Add(new JProperty("offsetX", 0));        // X 오프셋 = 0
+            json.Add(new JProperty("offsetY", 0));        // Y 오프셋 = 0
             // The 3mm entry is required. Rows follow map_h and columns follow map_w, indexed as
             // fit[x, y].
             var fit = get_3mm_fit();
@@ -394,8 +389,7 @@ namespace FirstCorrect_GUI
                     row_array_total.Add(col_array);
                 }
             }
-            Newtonsoft.Json.Linq.JProperty prop5 = new Newtonsoft.Json.Linq.JProperty("points", row_array_total);
-            json.Add(prop5);
+            json.Add(new JProperty("points", row_array_total));
             File.WriteAllText(filename, json.ToString());
             return true;
         }
@@ -545,7 +539,7 @@ namespace FirstCorrect_GUI
             float max = -999999;
             foreach (float val in EPs)
                 max = Math.Max(max, val);
-            return (max);
+            return max;
         }
         int map_w = 15;
         int map_h = 11;
