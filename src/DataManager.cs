@@ -176,21 +176,21 @@ namespace FirstCorrect_GUI
                             bw.Write(m_data[i].thick);
                             var map = m_data[i].map;
                             // Every item is written using the current map_w and map_h.
-                            for (int y = 0; y < map_w; y++)
+                            for (int x = 0; x < map_w; x++)
                             {
-                                for (int x = 0; x < map_h; x++)
+                                for (int y = 0; y < map_h; y++)
                                 {
-                                    bw.Write(map[y, x].X);
-                                    bw.Write(map[y, x].Y);
+                                    bw.Write(map[x, y].X);
+                                    bw.Write(map[x, y].Y);
                                 }
                             }
                             var fit = m_data[i].fit;
-                            for (int y = 0; y < map_w; y++)
+                            for (int x = 0; x < map_w; x++)
                             {
-                                for (int x = 0; x < map_h; x++)
+                                for (int y = 0; y < map_h; y++)
                                 {
-                                    bw.Write(fit[y, x].X);
-                                    bw.Write(fit[y, x].Y);
+                                    bw.Write(fit[x, y].X);
+                                    bw.Write(fit[x, y].Y);
                                 }
                             }
                             // Disposing here unlocks the bitmap after its pixels have been copied
@@ -231,21 +231,21 @@ namespace FirstCorrect_GUI
                             OneCalib oc = new OneCalib();
                             oc.thick = br.ReadSingle();
                             oc.map = new PointF[w, h];
-                            for (int y = 0; y < w; y++)
+                            for (int x = 0; x < w; x++)
                             {
-                                for (int x = 0; x < h; x++)
+                                for (int y = 0; y < h; y++)
                                 {
-                                    oc.map[y, x].X = br.ReadSingle();
-                                    oc.map[y, x].Y = br.ReadSingle();
+                                    oc.map[x, y].X = br.ReadSingle();
+                                    oc.map[x, y].Y = br.ReadSingle();
                                 }
                             }
                             oc.fit = new PointF[w, h];
-                            for (int y = 0; y < w; y++)
+                            for (int x = 0; x < w; x++)
                             {
-                                for (int x = 0; x < h; x++)
+                                for (int y = 0; y < h; y++)
                                 {
-                                    oc.fit[y, x].X = br.ReadSingle();
-                                    oc.fit[y, x].Y = br.ReadSingle();
+                                    oc.fit[x, y].X = br.ReadSingle();
+                                    oc.fit[x, y].Y = br.ReadSingle();
                                 }
                             }
                             int bw = br.ReadInt32();
@@ -407,21 +407,21 @@ namespace FirstCorrect_GUI
                         int map_w = br.ReadInt32();
                         int map_h = br.ReadInt32();
                         map = new PointF[map_w, map_h];
-                        for (int y = 0; y < map_w; y++)
+                        for (int x = 0; x < map_w; x++)
                         {
-                            for (int x = 0; x < map_h; x++)
+                            for (int y = 0; y < map_h; y++)
                             {
-                                map[y, x].X = br.ReadSingle();
-                                map[y, x].Y = br.ReadSingle();
+                                map[x, y].X = br.ReadSingle();
+                                map[x, y].Y = br.ReadSingle();
                             }
                         }
                         fit = new PointF[map_w, map_h];
-                        for (int y = 0; y < map_w; y++)
+                        for (int x = 0; x < map_w; x++)
                         {
-                            for (int x = 0; x < map_h; x++)
+                            for (int y = 0; y < map_h; y++)
                             {
-                                fit[y, x].X = br.ReadSingle();
-                                fit[y, x].Y = br.ReadSingle();
+                                fit[x, y].X = br.ReadSingle();
+                                fit[x, y].Y = br.ReadSingle();
                             }
                         }
                         return true;
@@ -453,48 +453,48 @@ namespace FirstCorrect_GUI
             var gp = Graphics.FromImage(bm);
             gp.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.AntiAlias;
             Pen pen = new Pen(Color.Blue, 2);
-            for (int y = 0; y < map_w - 1; y++)
+            for (int x = 0; x < map_w - 1; x++)
             {
-                for (int x = 0; x < map_h - 1; x++)
+                for (int y = 0; y < map_h - 1; y++)
                 {
-                    PointF lt = map[y, x];
-                    PointF rt = map[y, x + 1];
-                    PointF lb = map[y + 1, x];
-                    PointF rb = map[y + 1, x + 1];
-                    gp.DrawLine(pen, lt, rt);
+                    PointF lt = map[x, y];
+                    PointF lb = map[x, y + 1];
+                    PointF rt = map[x + 1, y];
+                    PointF rb = map[x + 1, y + 1];
                     gp.DrawLine(pen, lt, lb);
-                    gp.DrawLine(pen, rt, rb);
+                    gp.DrawLine(pen, lt, rt);
                     gp.DrawLine(pen, lb, rb);
+                    gp.DrawLine(pen, rt, rb);
                 }
             }
             pen.Color = Color.Red;
-            for (int y = 0; y < map_w - 1; y++)
+            for (int x = 0; x < map_w - 1; x++)
             {
-                for (int x = 0; x < map_h - 1; x++)
+                for (int y = 0; y < map_h - 1; y++)
                 {
-                    PointF lt = fit[y, x];
-                    PointF rt = fit[y, x + 1];
-                    PointF lb = fit[y + 1, x];
-                    PointF rb = fit[y + 1, x + 1];
-                    gp.DrawLine(pen, lt, rt);
+                    PointF lt = fit[x, y];
+                    PointF lb = fit[x, y + 1];
+                    PointF rt = fit[x + 1, y];
+                    PointF rb = fit[x + 1, y + 1];
                     gp.DrawLine(pen, lt, lb);
-                    gp.DrawLine(pen, rt, rb);
+                    gp.DrawLine(pen, lt, rt);
                     gp.DrawLine(pen, lb, rb);
+                    gp.DrawLine(pen, rt, rb);
                 }
             }
             pen.Width = 4;
             // Border points have no error value, so no circles are drawn there.
-            for (int y = 1; y < map_w - 1; y++)
+            for (int x = 1; x < map_w - 1; x++)
             {
-                for (int x = 1; x < map_h - 1; x++)
+                for (int y = 1; y < map_h - 1; y++)
                 {
-                    if (EPs[y, x] < 0.5f)
+                    if (EPs[x, y] < 0.5f)
                         pen.Color = Color.Green;
-                    else if (EPs[y, x] < 1.0f)
+                    else if (EPs[x, y] < 1.0f)
                         pen.Color = Color.Yellow;
                     else
                         pen.Color = Color.Red;
-                    PointF pt = map[y, x];
+                    PointF pt = map[x, y];
                     gp.DrawEllipse(pen, pt.X - 20, pt.Y - 20, 40, 40);
                 }
             }
@@ -518,16 +518,16 @@ namespace FirstCorrect_GUI
             int map_w = map.GetLength(0), map_h = map.GetLength(1);
             float[,] EPs = new float[map_w, map_h];
             // Border entries stay 0 because they lack a full set of neighbours.
-            for (int y = 1; y < map_w - 1; y++)
+            for (int x = 1; x < map_w - 1; x++)
             {
-                for (int x = 1; x < map_h - 1; x++)
+                for (int y = 1; y < map_h - 1; y++)
                 {
-                    float dl = dist(ref fit[y, x], ref fit[y - 1, x]);
-                    float dr = dist(ref fit[y, x], ref fit[y + 1, x]);
-                    float db = dist(ref fit[y, x], ref fit[y, x + 1]);
-                    float dt = dist(ref fit[y, x], ref fit[y, x - 1]);
+                    float dl = dist(ref fit[x, y], ref fit[x - 1, y]);
+                    float dr = dist(ref fit[x, y], ref fit[x + 1, y]);
+                    float db = dist(ref fit[x, y], ref fit[x, y + 1]);
+                    float dt = dist(ref fit[x, y], ref fit[x, y - 1]);
                     float mean = (dl + dr + db + dt) / 4.0f;
-                    EPs[y, x] = 10 * dist(ref map[y, x], ref fit[y, x]) / mean;
+                    EPs[x, y] = 10 * dist(ref map[x, y], ref fit[x, y]) / mean;
                 }
             }
             return EPs;
