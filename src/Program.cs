@@ -1,6 +1,6 @@
 /*
  * Entry point: enables visual styles and GDI+ text rendering defaults, then runs the message loop
- * on a plain Form until it closes.
+ * on the program's main window, Form, until it closes.
  */
 using System;
 using System.Windows.Forms;
